@@ -13,8 +13,7 @@ namespace DownloadModel.Tests
 
         public ProgramTests()
         {
-            Directory.CreateDirectory(root + "in/p1");
-            Directory.CreateDirectory(root + "proj");
+            Directory.CreateDirectory(root);
             statusPath = root + "status.json";
             File.WriteAllText(statusPath, "{\"name\":\"\",\"state\":\"\",\"msg\":\"\"}");
         }
