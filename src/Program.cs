@@ -132,7 +132,10 @@ namespace DownloadModel
                             Directory.CreateDirectory(currentdir);
                         }
 
-                        CopyFolder(file, destfolderdir);
+                        if (!CopyFolder(file, destfolderdir))
+                        {
+                            return false;
+                        }
                     }
                     else
                     {

@@ -76,6 +76,12 @@ namespace DownloadModel.Tests
             Write("in/p1/model/a.txt", "a");
             Assert.Equal("{\"name\":\"p1\",\"state\":\"error\",\"msg\":\"iError -2\"}", RunP1());
             Assert.Equal("a", File.ReadAllText(root + "proj/Content/DataFactory/a.txt"));
+
+            // A file that cannot be copied inside a subfolder fails the whole step.
+            Write("in/p1/furnitureBP/c.txt", "c");
+            Write("in/p1/model/sub/b.txt", "b");
+            Directory.CreateDirectory(root + "proj/Content/DataFactory/sub/b.txt");
+            Assert.Equal("{\"name\":\"p1\",\"state\":\"error\",\"msg\":\"ioError -1\"}", RunP1());
         }
 
         [Fact]
