@@ -139,7 +139,7 @@ namespace DownloadModel
                     }
                     else
                     {
-                        string srcfileName = Path.Combine(destfolderdir, Path.GetFileName(file)); //源文件名 (目标目录+源文件名)
+                        string destFileName = Path.Combine(destfolderdir, Path.GetFileName(file)); //目标文件名 (目标目录+源文件名)
                         // The target folder is created only when a file is about to be copied into
                         // it.
                         if (!Directory.Exists(destfolderdir))
@@ -148,11 +148,11 @@ namespace DownloadModel
                         }
                         // File.Copy without the overwrite flag throws if the target exists, so an
                         // existing copy is removed first.
-                        if (File.Exists(srcfileName))
+                        if (File.Exists(destFileName))
                         {
-                            File.Delete(srcfileName);
+                            File.Delete(destFileName);
                         }
-                        File.Copy(file, srcfileName);
+                        File.Copy(file, destFileName);
                     }
 
                 }
